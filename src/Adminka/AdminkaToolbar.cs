@@ -157,6 +157,28 @@ namespace Velvavan.Adminka
 		}
 		#endregion
 
+		private void explorerBandObject_SiteAttach(object sender, EventArgs e)
+		{
+			Guid service = ExplorerGUIDs.IID_IWebBrowserApp;
+			(explorerBandObject.Site as Velvavan.ComInterop.IServiceProvider).QueryService(ref service, ref service, out object webBrowser);
+			browser = (SHDocVw.WebBrowser)webBrowser;
+			browser.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(Browser_DocumentComplete);
+			browser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(Browser_BeforeNavigate2);
+			browser.NavigateComplete2 += new DWebBrowserEvents2_NavigateComplete2EventHandler(Browser_NavigateComplete2);
+			browser.NavigateError += new DWebBrowserEvents2_NavigateErrorEventHandler(Browser_NavigateError);
+		}
+
+		private void explorerBandObject_SiteDetach(object sender, EventArgs e)
+		{
+			if (browser == null)
+				return;
+			browser.DocumentComplete -= new DWebBrowserEvents2_DocumentCompleteEventHandler(Browser_DocumentComplete);
+			browser.BeforeNavigate2 -= new DWebBrowserEvents2_BeforeNavigate2EventHandler(Browser_BeforeNavigate2);
+			browser.NavigateComplete2 -= new DWebBrowserEvents2_NavigateComplete2EventHandler(Browser_NavigateComplete2);
+			browser.NavigateError -= new DWebBrowserEvents2_NavigateErrorEventHandler(Browser_NavigateError);
+			browser = null;
+		}
+
 		internal void Browser_DocumentComplete(object pDisp, ref object URL)
 		{
 			Trace("entering Browser_DocumentComplete");
@@ -446,7 +468,7 @@ namespace Velvavan.Adminka
 			{
 				string imagePath = new Uri(image.src).LocalPath;
 
-				if (imagePath.IndexOf(Path.VolumeSeparatorChar) == -1)
+				if (!new Uri(image.src).IsFile)
 					continue;
 
 				ContentToUpload uploadingsItem = new ContentToUpload();

@@ -235,10 +235,9 @@ namespace Velvavan.Adminka {
 			byte[] outputBytes = new byte[1024];
 			int totalSourceBytes =  sourceBytes.Length;
 
-			// Create a CryptoAPITransform class to perform the encoding.
-			CryptoAPITransform cryptoAPITransform = (CryptoAPITransform)des.CreateEncryptor(key, iv);
+			// Create a transform to perform the encoding.
+			ICryptoTransform cryptoAPITransform = des.CreateEncryptor(key, iv);
 			int inputBlockSize = cryptoAPITransform.InputBlockSize;
-			IntPtr hKey = cryptoAPITransform.KeyHandle;
 			outputBlockSize = cryptoAPITransform.OutputBlockSize;
 
 			// Call TransformBlock to encode all but the last block.
@@ -273,9 +272,9 @@ namespace Velvavan.Adminka {
 				Console.WriteLine("Caught unexpected exception:" + e.ToString());
 			}
 
-			// Clearing releases the CryptoAPI key handle when the transform cannot be used again.
+			// Disposing releases the key held by the transform when it cannot be used again.
 			if(!cryptoAPITransform.CanReuseTransform)
-				cryptoAPITransform.Clear();   // Free resources held by CryptoAPITransform.
+				cryptoAPITransform.Dispose();   // Free resources held by the transform.
 
 			byte[] encodedBytes;
 			encodedBytes = new byte[outputPosition];
@@ -287,8 +286,8 @@ namespace Velvavan.Adminka {
 			byte[] encodedBytes = new byte[1024];
 			int inputPosition = 0;
 			int outputPosition = 0;
-			CryptoAPITransform cryptoAPITransform;
-			cryptoAPITransform = (CryptoAPITransform)des.CreateDecryptor(key, iv);
+			ICryptoTransform cryptoAPITransform;
+			cryptoAPITransform = des.CreateDecryptor(key, iv);
 			int inputBlockSize = cryptoAPITransform.InputBlockSize;
 			int totalSourceBytes = sourceBytes.Length;
 			int bytesRead;

@@ -679,6 +679,82 @@ namespace Velvavan.Adminka
 			Trace("quiting Window_Unload");
 		}
 
+		private void explorerBandObject_SiteAttach(object sender, EventArgs e)
+		{
+			Guid service = ComInterop.ExplorerGUIDs.IID_IWebBrowserApp;
+			(explorerBandObject.Site as ComInterop.IServiceProvider).QueryService(ref service, ref service, out object webBrowser);
+			browser = (SHDocVw.WebBrowser)webBrowser;
+			browser.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(Browser_DocumentComplete);
+			browser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(browser_BeforeNavigate2);
+		}
+
+		private void explorerBandObject_SiteDetach(object sender, EventArgs e)
+		{
+			if (browser == null)
+				return;
+			browser.DocumentComplete -= new DWebBrowserEvents2_DocumentCompleteEventHandler(Browser_DocumentComplete);
+			browser.BeforeNavigate2 -= new DWebBrowserEvents2_BeforeNavigate2EventHandler(browser_BeforeNavigate2);
+			DetachFromDocument();
+			browser = null;
+		}
+
+		/// <summary>
+		/// Joins the sink to the browser's current document and its window, then follows the
+		/// document's design mode.
+		/// </summary>
+		private void AttachToDocument()
+		{
+			currentDocument = browser.Document as IHTMLDocument2;
+			if (currentDocument == null)
+				return;
+
+			documentEvents = new DHTMLDocumentEvents2(currentDocument);
+			documentEvents.event_onpropertychange += new HTMLDocumentEvents2_onpropertychangeEventHandler(EditToolbar_onpropertychange);
+			documentEvents.event_onbeforeeditfocus += new HTMLDocumentEvents2_onbeforeeditfocusEventHandler(EditToolbar_onbeforeeditfocus);
+			documentEvents.event_onactivate += new HTMLDocumentEvents2_onactivateEventHandler(documentEvents_event_onactivate);
+			documentEvents.event_onselectionchange += new HTMLDocumentEvents2_onselectionchangeEventHandler(documentEvents_event_onselectionchange);
+			documentEvents.event_oncontextmenu += new HTMLDocumentEvents2_oncontextmenuEventHandler(documentEvents_event_oncontextmenu);
+
+			onWindowUnloadHandler.SetWindow(currentDocument.parentWindow);
+			onControlDeactivateHandler.SetWindow(currentDocument.parentWindow);
+			currentDocument.parentWindow.onunload = onWindowUnloadHandler;
+
+			if (string.Compare(currentDocument.designMode, "On", true) == 0)
+				EnterEditMode(null);
+			else
+				ExitEditMode();
+		}
+
+		/// <summary>
+		/// A given element becomes editable and ends edit mode when it loses activation; with
+		/// auto-hide the band shows.
+		/// </summary>
+		private void EnterEditMode(IHTMLElement3 element)
+		{
+			editMode = true;
+			editingElement = element;
+			if (editingElement != null)
+			{
+				editingElement.contentEditable = "true";
+				editingElement.ondeactivate = onControlDeactivateHandler;
+			}
+			if (autoHide)
+				explorerBandObject.Show();
+		}
+
+		private void ExitEditMode()
+		{
+			if (editingElement != null)
+			{
+				editingElement.contentEditable = "inherit";
+				editingElement.ondeactivate = null;
+			}
+			editingElement = null;
+			editMode = false;
+			if (autoHide)
+				explorerBandObject.Hide();
+		}
+
 		/// <summary>
 		/// Edit mode ends before the event sink is disposed and the document reference dropped. It
 		/// is called both before navigation and on window unload, so it has to handle running

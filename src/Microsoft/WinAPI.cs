@@ -8,6 +8,8 @@ namespace Microsoft
 
 	public abstract class WinAPI
 	{
+		public delegate IntPtr WindowProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
 		public struct WNDCLASS
 		{
 			public uint style;
