@@ -59,7 +59,7 @@ namespace Velvavan.Adminka
 		private System.Windows.Forms.MenuItem deleteTableColumn;
 		private bool useSmallIcons;
 		private bool showButtonText;
-		private bool autoHide;
+		private bool autoHide = true;
 		private bool showProperties;
 		private System.Windows.Forms.ContextMenu toolbarMenu;
 		private System.Windows.Forms.MenuItem smallIcons;
@@ -627,7 +627,7 @@ namespace Velvavan.Adminka
                         if (colorDialog.Color.IsNamedColor) 
 							color = colorDialog.Color.Name;
                         else
-							color = String.Format("#{0,6:x}", colorDialog.Color.ToArgb() & 0xffffff);
+							color = String.Format("#{0:x6}", colorDialog.Color.ToArgb() & 0xffffff);
 
                         Trace(" --> Color: {0}", color);
                         // The Tag is stored before the document check, so the chosen colour is

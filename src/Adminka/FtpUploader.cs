@@ -138,7 +138,8 @@ namespace Velvavan.Adminka
 						// attempt. Any other error is thrown with its system message.
 						if (dwError == /*ERROR_INTERNET_INCORRECT_PASSWORD*/ 12014)
 							continue;
-						throw new COMException(MarshalingAPI.GetMessage(dwError), Marshal.GetHRForLastWin32Error());
+						// The HRESULT of the same Win32 error, as GetHRForLastWin32Error gives it (Mono lacks that call).
+						throw new COMException(MarshalingAPI.GetMessage(dwError), unchecked((int)0x80070000) | dwError & 0xFFFF);
 					}
 
 					// Remember user name and password
