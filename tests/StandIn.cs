@@ -19,7 +19,12 @@ static class IE
 {
 	public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 
-	static IE() => Program.Regasm(typeof(AdminkaBandObject).Assembly.Location, false);
+	/// <summary>Registered once, and with no toolbar state left from an earlier run.</summary>
+	static IE()
+	{
+		Program.Regasm(typeof(AdminkaBandObject).Assembly.Location, false);
+		Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Internet Explorer\Toolbar\WebBrowser", false);
+	}
 
 	public static void Run(string url, Action<BrowserForm> test)
 	{
@@ -55,14 +60,20 @@ static class IE
 	public static EditToolbar Edit(this BrowserForm browser) => browser.Bands.Select(b => b.Control).OfType<EditToolbar>().Single();
 	public static Band Band<T>(this BrowserForm browser) => browser.Bands.Single(b => b.Control is T);
 
-	/// <summary>A mouse click on a toolbar button; on its drop-down arrow when asked.</summary>
+	/// <summary>A mouse click on a toolbar button. A click on its drop-down arrow raises ButtonDropDown
+	/// as Windows' toolbar does; Mono's raises it only for a button with a DropDownMenu.</summary>
 	public static void Push(this Control toolbar, string button, bool arrow = false)
 	{
 		ToolBar bar = Field<ToolBar>(toolbar, toolbar is EditToolbar ? "toolBar1" : "toolbar1");
-		Rectangle r = Field<ToolBarButton>(toolbar, button).Rectangle;
-		MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, arrow ? r.Right - 4 : r.X + 4, r.Y + r.Height / 2, 0);
-		Call(bar, typeof(Control), "OnMouseDown", at);
-		Call(bar, typeof(Control), "OnMouseUp", at);
+		ToolBarButton pushed = Field<ToolBarButton>(toolbar, button);
+		MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, pushed.Rectangle.X + 4, pushed.Rectangle.Y + 4, 0);
+		if (arrow)
+			Call(bar, typeof(ToolBar), "OnButtonDropDown", new ToolBarButtonClickEventArgs(pushed));
+		else
+		{
+			Call(bar, typeof(Control), "OnMouseDown", at);
+			Call(bar, typeof(Control), "OnMouseUp", at);
+		}
 	}
 
 	public static void Go(this BrowserForm browser, string url)
