@@ -86,14 +86,14 @@ public class EditBarTests
 			edit.Push("setColorButton");
 			Assert.Equal("", browser.Document.LastCommand);
 			IE.Answer(dialog => PickColour(dialog, unchecked((int)0xff004080)));
-			edit.Push("setColorButton", arrow: true);
+			browser.PushArrow("setColorButton");
 			Assert.Equal("ForeColor #004080", browser.Document.LastCommand);
 			edit.Push("setBold");
 			edit.Push("setColorButton");
 			Assert.Equal("ForeColor #004080", browser.Document.LastCommand);
 
 			IE.Answer(dialog => PickColour(dialog, unchecked((int)0xff0000ff)));
-			edit.Push("setBackgroundColorButton", arrow: true);
+			browser.PushArrow("setBackgroundColorButton");
 			Assert.Equal("BackColor Blue", browser.Document.LastCommand);
 		});
 	}

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using InternetExplorer;
 using Velvavan.Adminka;
+using Xunit;
 
 /// <summary>
 /// Runs a test as a user meets the toolbars: registered as regasm does, loaded by the Internet
@@ -60,20 +61,24 @@ static class IE
 	public static EditToolbar Edit(this BrowserForm browser) => browser.Bands.Select(b => b.Control).OfType<EditToolbar>().Single();
 	public static Band Band<T>(this BrowserForm browser) => browser.Bands.Single(b => b.Control is T);
 
-	/// <summary>A mouse click on a toolbar button. A click on its drop-down arrow raises ButtonDropDown
-	/// as Windows' toolbar does; Mono's raises it only for a button with a DropDownMenu.</summary>
-	public static void Push(this Control toolbar, string button, bool arrow = false)
+	/// <summary>A mouse click on a toolbar button.</summary>
+	public static void Push(this Control toolbar, string button)
 	{
-		ToolBar bar = Field<ToolBar>(toolbar, toolbar is EditToolbar ? "toolBar1" : "toolbar1");
-		ToolBarButton pushed = Field<ToolBarButton>(toolbar, button);
-		MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, pushed.Rectangle.X + 4, pushed.Rectangle.Y + 4, 0);
-		if (arrow)
-			Call(bar, typeof(ToolBar), "OnButtonDropDown", new ToolBarButtonClickEventArgs(pushed));
-		else
-		{
-			Call(bar, typeof(Control), "OnMouseDown", at);
-			Call(bar, typeof(Control), "OnMouseUp", at);
-		}
+		Rectangle r = Field<ToolBarButton>(toolbar, button).Rectangle;
+		MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, r.X + 4, r.Y + 4, 0);
+		Call(Bar(toolbar), typeof(Control), "OnMouseDown", at);
+		Call(Bar(toolbar), typeof(Control), "OnMouseUp", at);
+	}
+
+	static ToolBar Bar(Control toolbar) => Field<ToolBar>(toolbar, toolbar is EditToolbar ? "toolBar1" : "toolbar1");
+
+	/// <summary>A mouse press on the drop-down arrow of an Edit Bar button, as the browser window's
+	/// message loop meets it.</summary>
+	public static void PushArrow(this BrowserForm browser, string button)
+	{
+		Rectangle r = Field<ToolBarButton>(browser.Edit(), button).Rectangle;
+		Message press = Message.Create(Bar(browser.Edit()).Handle, 0x201, IntPtr.Zero, (IntPtr)((r.Y + 4) << 16 | (r.Right - 4)));
+		Assert.True(browser.PreFilterMessage(ref press));
 	}
 
 	public static void Go(this BrowserForm browser, string url)

@@ -17,7 +17,7 @@ public class UpdaterTests
 			"<action>cp readme.txt</action></manifest>");
 
 	[Fact]
-	public void NewerVersionIsInstalledAndTheSameVersionLeftAlone()
+	public void NewerVersionIsInstalledAndExplorerClosed_TheSameVersionLeftAlone()
 	{
 		string server = Path.Combine(Path.GetTempPath(), "adminka-updates"), install = Path.Combine(Path.GetTempPath(), "adminka-install");
 		foreach (string folder in new[] { server, install })
@@ -41,12 +41,16 @@ public class UpdaterTests
 			Assert.False(Directory.Exists(Path.Combine(install, "updates")));
 
 			Publish(server, "99.0.0.0");
+			string standIn = Path.Combine(IE.Root, "stubs/iexplore/bin/Debug/net48");
+			Process explorer = Process.Start(new ProcessStartInfo(Path.Combine(standIn, "iexplore"), "iexplore.exe") { WorkingDirectory = standIn, UseShellExecute = false });
+			Thread.Sleep(3000);
 			IE.Run(null, browser =>
 			{
 				IE.Answer(dialog => dialog.Press("Yes"));
 				Updater.CheckForUpdates();
 			});
 			Assert.Equal("new", File.ReadAllText(Path.Combine(install, "updates/readme.txt")));
+			Assert.True(explorer.WaitForExit(10000));
 			for (int tries = 0; !File.Exists(Path.Combine(install, "readme.txt")) && tries < 100; tries++)
 				Thread.Sleep(100);
 			Assert.Equal("new", File.ReadAllText(Path.Combine(install, "readme.txt")));

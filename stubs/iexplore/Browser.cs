@@ -51,7 +51,7 @@ namespace InternetExplorer
 				return;
 			document?.Unload();
 
-			object status = Fetch(new Uri(url), out string html, out string charset);
+			object status = Fetch(url, out string html, out string charset);
 			if ((int)status != 200)
 			{
 				NavigateError?.Invoke(this, ref URL, ref frameName, ref status, ref cancel);
@@ -65,10 +65,12 @@ namespace InternetExplorer
 		}
 
 		/// <summary>The page and its status: the HTTP status code, or INET_E_RESOURCE_NOT_FOUND with no page.</summary>
-		private static int Fetch(Uri uri, out string html, out string charset)
+		private static int Fetch(string url, out string html, out string charset)
 		{
 			charset = "utf-8";
 			html = "";
+			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+				return INET_E_RESOURCE_NOT_FOUND;
 			if (uri.IsFile)
 			{
 				if (!File.Exists(uri.LocalPath))
@@ -79,7 +81,7 @@ namespace InternetExplorer
 			HttpWebResponse response;
 			try { response = (HttpWebResponse)WebRequest.Create(uri).GetResponse(); }
 			catch (WebException e) when (e.Response is HttpWebResponse) { response = (HttpWebResponse)e.Response; }
-			catch (WebException) { return INET_E_RESOURCE_NOT_FOUND; }
+			catch (Exception e) when (e is WebException || e is NotSupportedException) { return INET_E_RESOURCE_NOT_FOUND; }
 			using (response)
 			using (MemoryStream content = new MemoryStream())
 			{

@@ -18,6 +18,7 @@ namespace InternetExplorer
 	public class BrowserForm : Form, IMessageFilter
 	{
 		private const int WM_KEYDOWN = 0x0100;
+		private const int WM_LBUTTONDOWN = 0x0201;
 		private readonly string startUrl;
 		private readonly TextBox address = new TextBox { Dock = DockStyle.Top };
 		private readonly Panel bandArea = new Panel { Dock = DockStyle.Top, AutoSize = true };
@@ -140,11 +141,28 @@ namespace InternetExplorer
 				pageMenu.Show(view, e.Location);
 		}
 
+		/// <summary>Windows' toolbar raises ButtonDropDown for a click on a drop-down arrow; Mono's only
+		/// does for a button with a DropDownMenu, so the frame raises it for the others (the arrow is
+		/// Mono's 13 pixels wide).</summary>
+		private static bool DropDown(ref Message m)
+		{
+			Point at = new Point((int)m.LParam & 0xFFFF, (int)m.LParam >> 16);
+			ToolBar bar = Control.FromHandle(m.HWnd) as ToolBar;
+			ToolBarButton button = bar?.Buttons.Cast<ToolBarButton>().FirstOrDefault(b => b.Style == ToolBarButtonStyle.DropDownButton
+				&& b.DropDownMenu == null && b.Enabled && b.Rectangle.Contains(at) && at.X >= b.Rectangle.Right - 13);
+			if (button == null)
+				return false;
+			typeof(ToolBar).GetMethod("OnButtonDropDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { new ToolBarButtonClickEventArgs(button) });
+			return true;
+		}
+
 		/// <summary>As Internet Explorer: Tab or F6 in a band (the one that told its site of its focus, or
 		/// says it has it) goes to that band's TranslateAcceleratorIO, and F6 from the page activates the
 		/// first band.</summary>
 		public bool PreFilterMessage(ref Message m)
 		{
+			if (m.Msg == WM_LBUTTONDOWN)
+				return DropDown(ref m);
 			Keys key = (Keys)(int)m.WParam;
 			if (m.Msg != WM_KEYDOWN || key != Keys.Tab && key != Keys.F6)
 				return false;
