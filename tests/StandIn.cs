@@ -142,15 +142,21 @@ static class IE
 		{
 			Directory.CreateDirectory(Path.Combine(Folder, "public_html"));
 			site = Process.Start(new ProcessStartInfo("bash", $"\"{Root}/stubs/site.sh\" \"{Folder}\" owner secret {Process.GetCurrentProcess().Id}") { UseShellExecute = false });
-			foreach (int port in new[] { 21, 8080 })
-				for (int tries = 0; ; tries++)
-					try { new TcpClient("localhost", port).Close(); break; }
-					catch (SocketException) when (tries < 100) { Thread.Sleep(100); }
+			Listening(21);
+			Listening(8080);
 		}
 		SiteConfiguration configuration = new SiteConfiguration { Domain = "localhost", HostingServer = "localhost", UserName = "owner",
 			SavePassword = true, Password = password, UsePassiveMode = true };
 		Configuration.SetSites(new[] { configuration });
 		return configuration;
+	}
+
+	/// <summary>Waits until a server answers on the port.</summary>
+	public static void Listening(int port)
+	{
+		for (int tries = 0; ; tries++)
+			try { new TcpClient("localhost", port).Close(); return; }
+			catch (SocketException) when (tries < 100) { Thread.Sleep(100); }
 	}
 
 	static Process site;

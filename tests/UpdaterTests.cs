@@ -35,7 +35,7 @@ public class UpdaterTests
 		Process proxy = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m http.server 8081 -d \"{server}\"") { UseShellExecute = false });
 		try
 		{
-			Thread.Sleep(1000);
+			IE.Listening(8081);
 			Publish(server, typeof(Updater).Assembly.GetName().Version.ToString());
 			IE.Run(null, browser => Updater.CheckForUpdates());
 			Assert.False(Directory.Exists(Path.Combine(install, "updates")));
