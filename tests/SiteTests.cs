@@ -28,6 +28,22 @@ public class SiteTests
 	}
 
 	[Fact]
+	public void LeavingAChangedPageSavesItOnYes()
+	{
+		IE.Site();
+		string other = IE.Page("left.html", "<html><body></body></html>");
+		IE.Run(IE.Page("leaving.html", "<html><body><p>old</p></body></html>"), browser =>
+		{
+			browser.Adminka().Push("editButton");
+			browser.Tag("p").innerHTML = "new";
+			IE.Answer(dialog => dialog.Press("Yes"));
+			browser.Go(other);
+			Assert.Equal(other, browser.Document.href);
+		});
+		Assert.Equal("<html><body><p>new</p></body></html>", File.ReadAllText(Served("leaving.html")));
+	}
+
+	[Fact]
 	public void WrongPasswordIsAskedAgain()
 	{
 		SiteConfiguration site = IE.Site("wrong");
