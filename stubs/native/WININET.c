@@ -91,6 +91,8 @@ static int run(handle *c, const char *path, const char *command, int mode, handl
 	return result == CURLE_OK;
 }
 
+int InternetCloseHandle(handle *h);
+
 void *InternetOpen(const char *agent, int accessType, const char *proxy, const char *proxyBypass, int flags)
 {
 	return calloc(1, sizeof(handle));
@@ -109,10 +111,7 @@ void *InternetConnect(void *session, const char *server, unsigned port, const ch
 	if (run(c, NULL, NULL, CHECK, NULL))
 		return c;
 	int error = errno;
-	curl_easy_cleanup(c->curl);
-	free(c->user);
-	free(c->password);
-	free(c);
+	InternetCloseHandle(c);
 	errno = error;
 	return NULL;
 }
