@@ -16,10 +16,12 @@ public class HostTests
 		string assembly = typeof(AdminkaBandObject).Assembly.Location;
 		try
 		{
+			Program.Regasm(assembly, false);
 			Program.Regasm(assembly, true);
 			Assert.Null(Registry.ClassesRoot.OpenSubKey(@"CLSID\" + AdminkaBar));
 			using (RegistryKey toolbars = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Toolbar"))
 				Assert.Empty(toolbars.GetValueNames().Intersect(new[] { AdminkaBar, EditBar }));
+			Assert.Null(Registry.ClassesRoot.OpenSubKey(@"CLSID\" + EditBar));
 
 			Program.Regasm(assembly, false);
 			using (RegistryKey adminka = Registry.ClassesRoot.OpenSubKey(@"CLSID\" + AdminkaBar))
