@@ -75,7 +75,7 @@ public class SiteTests
 	public void CreateUploadsABlankPageAndOpensIt()
 	{
 		IE.Site();
-		string created = "http://localhost:8080/created.html";
+		string created = "http://localhost/created.html";
 		File.Delete(Served("created.html"));
 		IE.Run(IE.Page("start.html", "<html><body></body></html>"), browser =>
 		{
@@ -96,12 +96,14 @@ public class SiteTests
 	public void DeleteRemovesThePageAndOpensTheSiteRoot()
 	{
 		IE.Site();
+		IE.Page("index.html", "<html><head><title>Root</title></head><body></body></html>");
 		IE.Run(IE.Page("deleted.html", "<html><body></body></html>"), browser =>
 		{
 			IE.Answer(dialog => dialog.Press("Yes"));
 			browser.Adminka().Push("deleteButton");
 			browser.WaitForNavigation();
 			Assert.Equal("http://localhost/", browser.Document.href);
+			Assert.Equal("Root", browser.Document.title);
 		});
 		Assert.False(File.Exists(Served("deleted.html")));
 	}
@@ -112,11 +114,11 @@ public class SiteTests
 		IE.Site();
 		Directory.CreateDirectory(Served("folder"));
 		File.WriteAllText(Served("folder/index.htm"), "<html><body>index</body></html>");
-		IE.Run("http://localhost:8080/folder/", browser =>
+		IE.Run("http://localhost/folder/", browser =>
 		{
 			browser.Adminka().Push("editButton");
 			browser.WaitForNavigation();
-			Assert.Equal("http://localhost:8080/folder/index.htm", browser.Document.href);
+			Assert.Equal("http://localhost/folder/index.htm", browser.Document.href);
 			Assert.Equal("On", browser.Document.designMode);
 		});
 	}
@@ -129,13 +131,13 @@ public class SiteTests
 		IE.Run(null, browser =>
 		{
 			IE.Answer(dialog => dialog.Press("Cancel"));
-			browser.Go("http://localhost:8080/missing.html");
+			browser.Go("http://localhost/missing.html");
 			Assert.Null(browser.Document);
 			Assert.False(File.Exists(Served("missing.html")));
 
 			IE.Answer(dialog => dialog.Press("Yes"));
-			browser.Go("http://localhost:8080/missing.html");
-			Assert.Equal("http://localhost:8080/missing.html", browser.Document.href);
+			browser.Go("http://localhost/missing.html");
+			Assert.Equal("http://localhost/missing.html", browser.Document.href);
 			Assert.Equal("", browser.Document.title);
 		});
 		Assert.True(File.Exists(Served("missing.html")));

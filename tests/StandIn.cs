@@ -143,7 +143,7 @@ static class IE
 			Directory.CreateDirectory(Path.Combine(Folder, "public_html"));
 			site = Process.Start(new ProcessStartInfo("bash", $"\"{Root}/stubs/site.sh\" \"{Folder}\" owner secret {Process.GetCurrentProcess().Id}") { UseShellExecute = false });
 			Listening(21);
-			Listening(8080);
+			Listening(80);
 		}
 		SiteConfiguration configuration = new SiteConfiguration { Domain = "localhost", HostingServer = "localhost", UserName = "owner",
 			SavePassword = true, Password = password, UsePassiveMode = true };
@@ -165,6 +165,6 @@ static class IE
 	public static string Page(string name, string html)
 	{
 		File.WriteAllText(Path.Combine(Folder, "public_html", name), html);
-		return "http://localhost:8080/" + name;
+		return "http://localhost/" + name;
 	}
 }
