@@ -18,6 +18,8 @@ public class ConfigurationTests
 		Configuration.Save();
 		Configuration.RemoveSite(removed);
 		Configuration.Save();
+		using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Velvavan\Adminka\Sites\unsaved.example", true))
+			key.DeleteValue("SavePassword");   // a site key written only in part
 
 		Configuration.Load();
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -116,6 +117,10 @@ public class EditBarTests
 	{
 		Editing((browser, edit) =>
 		{
+			browser.Choose(e => e.tagName == "TABLE");   // a control selection, with no text range
+			edit.Push("addTable");
+			Assert.Single(browser.Document.Html.DocumentNode.Descendants("table"));
+
 			browser.Choose(e => e.id == "first");
 			edit.Push("addTable");
 			Assert.Equal("one<table><tr><td></td></tr></table>", browser.Tag("p").innerHTML);
@@ -135,7 +140,12 @@ public class EditBarTests
 			browser.Choose(e => e.tagName == "TD" && e.innerHTML == "c");
 			Assert.Equal(new[] { "DOCUMENT", "<HTML>", "<BODY>", "<TABLE>", "<TR>", "<TD>" }, parents.Items.Cast<object>().Select(i => i.ToString()));
 			Assert.Equal(5, parents.SelectedIndex);
-			Assert.IsType<TDWrapper>(IE.Field<PropertyGrid>(properties, "propertyGrid").SelectedObject);
+			object cell = IE.Field<PropertyGrid>(properties, "propertyGrid").SelectedObject;
+			Assert.IsType<TDWrapper>(cell);
+			PropertyDescriptor vAlign = TypeDescriptor.GetProperties(cell)["VAlign"];
+			vAlign.SetValue(cell, Enum.Parse(vAlign.PropertyType, "Top"));
+			vAlign.SetValue(cell, Enum.Parse(vAlign.PropertyType, "NotSet"));
+			Assert.Equal("", ((IHTMLTableCell)browser.Tag("td", 2)).vAlign);
 
 			parents.SelectedIndex = 3;
 			Assert.Equal("Control", browser.Document.selection.type);
@@ -176,15 +186,24 @@ public class EditBarTests
 			TableMenu(browser, edit, "ab", "mergeTableCellToDown");
 			Assert.Equal("abc:r2, / d", Cells(browser));
 			TableMenu(browser, edit, "abc", "splitTableCell");
-			Assert.Equal("abc, / d,", Cells(browser));
+			Assert.Equal("abc, / ,d", Cells(browser));
 			TableMenu(browser, edit, "d", "insertTableColumn");
-			Assert.Equal("abc,, / d,,", Cells(browser));
+			Assert.Equal("abc,, / ,d,", Cells(browser));
 			TableMenu(browser, edit, "d", "insertTableRow");
-			Assert.Equal("abc,, / d,, / d,,", Cells(browser));
+			Assert.Equal("abc,, / ,d, / ,d,", Cells(browser));
 			TableMenu(browser, edit, "abc", "deleteTableRow");
-			Assert.Equal("d,, / d,,", Cells(browser));
+			Assert.Equal(",d, / ,d,", Cells(browser));
 			TableMenu(browser, edit, "d", "deleteTableColumn");
 			Assert.Equal(", / ,", Cells(browser));
+
+			// a cell to the left spanning down: the lower row's cells stand one column further right
+			const string Spanned = "<tr><td rowspan=\"2\">a</td><td>b</td><td>x</td></tr><tr><td>c</td><td>y</td></tr>";
+			browser.Tag("table").innerHTML = Spanned;
+			TableMenu(browser, edit, "b", "mergeTableCellToDown");
+			Assert.Equal("a:r2,bc:r2,x / y", Cells(browser));
+			browser.Tag("table").innerHTML = Spanned;
+			TableMenu(browser, edit, "b", "deleteTableColumn");
+			Assert.Equal("a:r2,x / y", Cells(browser));
 		});
 	}
 
@@ -223,6 +242,7 @@ public class EditBarTests
 			Assert.False(IE.Field<MenuItem>(edit, "autohide").Checked);
 			Assert.True(browser.Band<EditToolbar>().Row.Visible);
 			IE.Field<MenuItem>(edit, "largeIcons").PerformClick();
+			IE.Field<MenuItem>(edit, "showButtonCaptions").PerformClick();
 			IE.Field<MenuItem>(edit, "autohide").PerformClick();
 		});
 	}

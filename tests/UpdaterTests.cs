@@ -29,7 +29,6 @@ public class UpdaterTests
 		using (RegistryKey settings = Registry.CurrentUser.CreateSubKey(@"Software\Velvavan\Adminka"))
 			settings.SetValue("InstallDirectory", install);
 		Configuration.Load();
-		Environment.SetEnvironmentVariable("PATH", Path.Combine(IE.Root, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
 		IWebProxy direct = WebRequest.DefaultWebProxy;
 		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:8081", true);
 		Process proxy = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m http.server 8081 -d \"{server}\"") { UseShellExecute = false });

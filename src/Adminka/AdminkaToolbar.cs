@@ -62,6 +62,7 @@ namespace Velvavan.Adminka
 			{
 				if( components != null )
 					components.Dispose();
+				updateTimer.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -307,7 +308,7 @@ namespace Velvavan.Adminka
 
 					SiteConfiguration siteConfiguration = Configuration.GetSiteConfigurationForUri(documentUri.AbsoluteUri);
 
-					string[] indexes = new string[] {"index.php", "index.html", "index.htm", "index.asp", "index.phtml", "index.php4", "index.php3", "index.php", "default.html", "default.htm", "default.asp", "default.phtml", "default.php4", "default.php3"};
+					string[] indexes = new string[] {"index.php", "index.html", "index.htm", "index.asp", "index.phtml", "index.php4", "index.php3", "default.php", "default.html", "default.htm", "default.asp", "default.phtml", "default.php4", "default.php3"};
 					bool found = false;
 					using(IContentUploader uploader = siteConfiguration.HostingType == HostingType.Ftp ? new FtpUploader(siteConfiguration):throw new Exception("unsupported hosting type"))
 					{
@@ -419,6 +420,7 @@ namespace Velvavan.Adminka
 			catch(Exception ex)
 			{
 				Trace(" --> exception: {0}", ex.Message);
+				MessageBox.Show(this, "Failed to create the page, Reason: " + ex.Message, "Create page");
 			}
 		}
 
@@ -540,8 +542,14 @@ namespace Velvavan.Adminka
 
 		public void Trace(string format, params object[] args)
 		{
-            using(TextWriter writer = new StreamWriter(@"c:\adminka.log", true))
-                writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + GetType().Name + ": " + format, args);
+			// A log that can't be written is skipped, so tracing never breaks the handler that traces.
+			try
+			{
+				using(TextWriter writer = new StreamWriter(@"c:\adminka.log", true))
+					writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + GetType().Name + ": " + format, args);
+			}
+			catch(IOException) {}
+			catch(UnauthorizedAccessException) {}
 		}
 
 		protected override void OnMove(EventArgs e)

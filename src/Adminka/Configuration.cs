@@ -17,7 +17,7 @@ namespace Velvavan.Adminka {
 
 		private SiteCollection siteConfigurations;
 
-		private string installDirectory;
+		private string installDirectory = @"c:\Program Files\Adminka";
 
 		private static Configuration instance;
 
@@ -36,7 +36,8 @@ namespace Velvavan.Adminka {
 
 			// Any failure here ends loading silently, including the settings key being absent on
 			// first run, where OpenSubKey returns null. Sites read before the failure stay in the
-			// list, and key or iv may stay null until InternalSave creates them.
+			// list, the install directory keeps its default, and key or iv may stay null until
+			// InternalSave creates them.
 			try {
 				using(RegistryKey applicationSettings = Registry.CurrentUser.OpenSubKey(CONFIGURATION_KEY)) {
 					key	= (byte[]) applicationSettings.GetValue("Settings1", null);
@@ -51,7 +52,7 @@ namespace Velvavan.Adminka {
 						iv = des.IV;
 					}
 
-					installDirectory = (string) applicationSettings.GetValue("InstallDirectory", @"c:\Program Files\Adminka");
+					installDirectory = (string) applicationSettings.GetValue("InstallDirectory", installDirectory);
 
 					using(RegistryKey sites = applicationSettings.OpenSubKey("Sites")) {
 						foreach(string domain in sites.GetSubKeyNames()) {
@@ -65,7 +66,7 @@ namespace Velvavan.Adminka {
 								configuration.HostingServer	= (string) site.GetValue("HostingServer", "ftp.hosting.com");
 								configuration.UsePassiveMode= Convert.ToBoolean(site.GetValue("UsePassiveMode", 0));
 								configuration.UserName		= (string) site.GetValue("UserName", "user");
-								configuration.SavePassword	= Convert.ToBoolean(site.GetValue("SavePassword", ""));
+								configuration.SavePassword	= Convert.ToBoolean(site.GetValue("SavePassword", false));
 								if(configuration.SavePassword)
 									try {
 										byte[] passwordBytes	= DecodeBytes((byte[]) site.GetValue("Password"));
@@ -105,8 +106,7 @@ namespace Velvavan.Adminka {
 
 					// The whole Sites tree is deleted and rewritten, so sites removed from the
 					// collection do not linger as registry subkeys.
-					if(applicationSettings.OpenSubKey("Sites") != null)
-						applicationSettings.DeleteSubKeyTree("Sites");
+					applicationSettings.DeleteSubKeyTree("Sites", false);
 
 					using(RegistryKey sites = applicationSettings.CreateSubKey("Sites")) {
 						foreach(SiteConfiguration configuration in siteConfigurations) {

@@ -582,7 +582,10 @@ namespace Velvavan.Adminka
 			{
                 // The current FontSize value is read, then raised or lowered by one and set again.
                 // For example, size 3 grows to 4.
+                // A selection of several sizes has no one value to step from, and the click then
+                // does nothing.
                 object fontSize = currentDocument.queryCommandValue("FontSize");
+                if (fontSize == null || fontSize is DBNull) return;
                 fontSize = Convert.ToInt32(fontSize) + ((e.Button == setGrowFont) ? 1 : -1);
                 currentDocument.execCommand("FontSize", false, fontSize);
             }
@@ -590,8 +593,9 @@ namespace Velvavan.Adminka
 			{
                 IHTMLTxtRange range = currentDocument.selection.createRange() as IHTMLTxtRange;
                 // The table is pasted at the current text selection as a table with a single empty
-                // cell.
-                range.pasteHTML("<table><tr><td></td></tr></table>");
+                // cell; a selected image or other control has no text range, and nothing is pasted.
+                if (range != null)
+                    range.pasteHTML("<table><tr><td></td></tr></table>");
             }
             else if (e.Button == showPropertiesButton)
             {
@@ -809,11 +813,17 @@ namespace Velvavan.Adminka
 		{
 			
             // Every call opens the log file in append mode and closes it again, so each entry is
-            // written straight to disk.
-            using (System.IO.TextWriter writer = new System.IO.StreamWriter(@"c:\adminka.log", true))
+            // written straight to disk. A log that can't be written is skipped, so tracing never
+            // breaks the handler that traces.
+            try
             {
-				writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + this.GetType().Name + ": " + format, args);
+                using (System.IO.TextWriter writer = new System.IO.StreamWriter(@"c:\adminka.log", true))
+                {
+                    writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + this.GetType().Name + ": " + format, args);
+                }
             }
+            catch (System.IO.IOException) {}
+            catch (UnauthorizedAccessException) {}
 		}
 
         private void EditToolbar_onpropertychange(IHTMLEventObj pEvtObj)
@@ -982,7 +992,8 @@ namespace Velvavan.Adminka
 			{
                 Trace(" --> calling ContextMeni.Show");
 
-                tableContextMenu.Show(this, new Point(pEvtObj.x, pEvtObj.y) ) ;
+                // The event's x and y are the page's, so the menu goes where the mouse is.
+                tableContextMenu.Show(this, PointToClient(Control.MousePosition) ) ;
                 return false;
             }
             else
@@ -1038,10 +1049,10 @@ namespace Velvavan.Adminka
             if (selectedCell != null) 
 			{
                 bool found = false;
-                int index = -1;
+                int index = -1, column = -1;
 
-                // Rows are searched in order for the selected cell, and its index within that row
-                // becomes the column index deleted from every row.
+                // Rows are searched in order for the selected cell, and the column it starts at
+                // is the one deleted from every row.
                 for (int row = 0; row < selectedTable.rows.length; row++) 
 				{
                     IHTMLTableRow tableRow = selectedTable.rows.item(row, Type.Missing) as IHTMLTableRow;
@@ -1051,6 +1062,7 @@ namespace Velvavan.Adminka
                         if ((tableRow.cells.item(index, Type.Missing) as IHTMLTableCell) == selectedCell) 
 						{
                             found = true;
+                            column = CellColumns(row)[index];
                             break;
                         }
 
@@ -1059,12 +1071,19 @@ namespace Velvavan.Adminka
                 
                 if (found) 
 				{
-                    // A row with fewer cells than the index reached gets deleteCell on an index
-                    // that is out of range.
-                    for (int row = 0; row < selectedTable.rows.length; row++) 
+                    // Rows go from the bottom up, so the spans of the rows above still stand when
+                    // a row's columns are counted. The cell over the column loses one column of
+                    // its span, or is deleted; a row with none there, under a cell that spans down
+                    // from above, keeps its cells.
+                    for (int row = selectedTable.rows.length - 1; row >= 0; row--) 
 					{
                         IHTMLTableRow tableRow = selectedTable.rows.item(row, Type.Missing) as IHTMLTableRow;
-                        tableRow.deleteCell(index);
+                        int[] columns = CellColumns(row);
+                        index = columns.Length - 1;
+                        while (index >= 0 && columns[index] > column) index--;
+                        IHTMLTableCell cell = index < 0 ? null : tableRow.cells.item(index, Type.Missing) as IHTMLTableCell;
+                        if (cell != null && columns[index] + cell.colSpan > column)
+                            if (cell.colSpan > 1) cell.colSpan -= 1; else tableRow.deleteCell(index);
                     }
                 }
             }
@@ -1140,14 +1159,15 @@ namespace Velvavan.Adminka
 
                 Trace(" --> rowIndex: {0}, colIndex: {1}", row, col);
 
-                // The cell to merge sits in the row just below the selected cell's span, at the
-                // same cell index. For example, a cell in row 1 with rowSpan 2 merges with row 3.
+                // The cell to merge sits in the row just below the selected cell's span, starting at
+                // the same column. For example, a cell in row 1 with rowSpan 2 merges with row 3.
                 if (found && row < selectedTable.rows.length - selectedCell.rowSpan) 
 				{
                     IHTMLTableRow tableRow = selectedTable.rows.item(row + selectedCell.rowSpan, Type.Missing) as IHTMLTableRow;
-                    IHTMLTableCell nextCell = tableRow.cells.item(col, Type.Missing) as IHTMLTableCell;                    
+                    int nextCol = Array.IndexOf(CellColumns(row + selectedCell.rowSpan), CellColumns(row)[col]);
+                    IHTMLTableCell nextCell = nextCol < 0 ? null : tableRow.cells.item(nextCol, Type.Missing) as IHTMLTableCell;                    
 
-                    if (selectedCell.colSpan == nextCell.colSpan) 
+                    if (nextCell != null && selectedCell.colSpan == nextCell.colSpan) 
 					{
                         (selectedCell as IHTMLElement).innerHTML += (nextCell as IHTMLElement).innerHTML ;
                         selectedCell.rowSpan += nextCell.rowSpan;
@@ -1187,10 +1207,16 @@ namespace Velvavan.Adminka
                     // Each pass fills the bottom row of the span with colSpan empty single cells,
                     // each a shallow clone without content, and then cuts the span by one row
                     // until only one row remains.
+                    int column = CellColumns(row)[col];
                     while (selectedCell.rowSpan > 1) 
 					{
                         int nCols = selectedCell.colSpan;
                         IHTMLTableRow tableRow = selectedTable.rows.item(row + selectedCell.rowSpan-1, Type.Missing) as IHTMLTableRow;
+                        // The new cells go before the first cell of that row to the right of the
+                        // selected cell's column.
+                        int[] columns = CellColumns(row + selectedCell.rowSpan-1);
+                        int next = 0;
+                        while (next < columns.Length && columns[next] < column) next++;
 
                         while ((--nCols)>=0) 
 						{
@@ -1198,10 +1224,10 @@ namespace Velvavan.Adminka
                             (node as IHTMLTableCell).colSpan = 1;
                             (node as IHTMLTableCell).rowSpan = 1;
 
-                            // A new cell goes before the cell at col+1 when there is one, and is
-                            // appended otherwise.
-                            if (col < tableRow.cells.length - 1)
-                                (tableRow as IHTMLDOMNode).insertBefore(node, tableRow.cells.item(col+1, Type.Missing) as IHTMLDOMNode);
+                            // A new cell goes before that cell when there is one, and is appended
+                            // otherwise.
+                            if (next < tableRow.cells.length)
+                                (tableRow as IHTMLDOMNode).insertBefore(node, tableRow.cells.item(next, Type.Missing) as IHTMLDOMNode);
                             else
                                 (tableRow as IHTMLDOMNode).appendChild(node);
                         }
@@ -1234,6 +1260,36 @@ namespace Velvavan.Adminka
                 }
             }
 
+        }
+
+        /// <summary>
+        /// The column each cell of the row starts at, past the columns of the cells to its left
+        /// and of the cells in the rows above that span down into the row.
+        /// </summary>
+        private int[] CellColumns(int row)
+        {
+            // for each column, the rows from this one down that a cell still takes
+            System.Collections.Generic.List<int> spans = new System.Collections.Generic.List<int>();
+            int[] columns = new int[0];
+            for (int r = 0; r <= row; r++)
+            {
+                IHTMLTableRow tableRow = selectedTable.rows.item(r, Type.Missing) as IHTMLTableRow;
+                columns = new int[tableRow.cells.length];
+                for (int col = 0, column = 0; col < columns.Length; col++)
+                {
+                    IHTMLTableCell cell = tableRow.cells.item(col, Type.Missing) as IHTMLTableCell;
+                    while (column < spans.Count && spans[column] > 0) column++;
+                    columns[col] = column;
+                    for (int end = column + cell.colSpan; column < end; column++)
+                    {
+                        while (spans.Count <= column) spans.Add(0);
+                        spans[column] = cell.rowSpan;
+                    }
+                }
+                for (int column = 0; column < spans.Count; column++)
+                    spans[column] = Math.Max(spans[column] - 1, 0);
+            }
+            return columns;
         }
 
         private void smallIcons_Click(object sender, EventArgs e)
@@ -1347,13 +1403,15 @@ namespace Velvavan.Adminka
 
         /// <summary>
         /// The deserializing constructor runs the default constructor first, so the menu items and
-        /// image lists exist before their state is set. Only useSmallIcons and autoHide are read
-        /// back, so showButtonText keeps its default of false after a restore.
+        /// image lists exist before their state is set.
         /// </summary>
         protected EditToolbar(SerializationInfo serializationInfo, StreamingContext streamingContext): this ()
         {
             useSmallIcons = serializationInfo.GetBoolean("useSmallIcons");
             autoHide = serializationInfo.GetBoolean("autoHide");
+            // State saved before captions were kept has no showButtonText, and keeps false.
+            foreach (SerializationEntry entry in serializationInfo)
+                if (entry.Name == "showButtonText") showButtonText = (bool)entry.Value;
 
             showButtonCaptions.Checked = showButtonText;
             autohide.Checked = autoHide;
@@ -1363,13 +1421,14 @@ namespace Velvavan.Adminka
         }
 
         /// <summary>
-        /// Just the two flags read by the deserializing constructor are written; the key names in
+        /// Just the flags read by the deserializing constructor are written; the key names in
         /// both methods have to match.
         /// </summary>
         void ISerializable.GetObjectData(SerializationInfo serializationInfo, StreamingContext streamingContext)
         {
             serializationInfo.AddValue("useSmallIcons", useSmallIcons);
             serializationInfo.AddValue("autoHide", autoHide);
+            serializationInfo.AddValue("showButtonText", showButtonText);
         }
 
 		#endregion

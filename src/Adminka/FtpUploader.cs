@@ -157,13 +157,14 @@ namespace Velvavan.Adminka
 		public void Upload(string location, byte[] content)
 		{
 			location = location.Replace('\\', '/');
+			if (content == null)
+				throw new Exception("content is null");
+
 			// Binary mode, so the bytes reach the server unchanged.
 			IntPtr hFile = FtpOpenFile(hConnection, location, GENERIC_WRITE, FTP_TRANSFER_TYPE_BINARY, 0);
 			if (hFile == IntPtr.Zero)
 				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
 
-			if (content == null)
-				throw new Exception("content is null");
 			try
 			{
 				Int32 blockSize = 1;

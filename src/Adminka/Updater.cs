@@ -99,7 +99,8 @@ namespace Velvavan.Adminka
 						foreach (XmlElement fileElement in manifest.SelectNodes("/manifest/files/file"))
 						{
 							string uri = fileElement.InnerText;
-							string name = fileElement.Attributes["name"].Value;
+							// Only the file name is kept, so every file lands in the updates folder.
+							string name = Path.GetFileName(fileElement.Attributes["name"].Value);
 
 							Trace("downloading from location: {0}", uri);
 
@@ -118,16 +119,17 @@ namespace Velvavan.Adminka
 							}
 						}
 
-						// start install process
+						// start install process: the action's first word is the program, started with
+						// no command shell, and the rest its arguments, followed by the install folder
+						string[] action = manifest.SelectSingleNode("/manifest/action/text()").Value.Trim().Split(new char[] {' '}, 2);
 						using (Process updateProcess = new Process())
 						{
 							updateProcess.StartInfo.UseShellExecute = true;
 							updateProcess.StartInfo.WorkingDirectory = updateDirectory.FullName;
-							updateProcess.StartInfo.FileName = @"cmd.exe";
+							updateProcess.StartInfo.FileName = action[0];
 							updateProcess.StartInfo.Arguments =
-								"/C " +
-								manifest.SelectSingleNode("/manifest/action/text()").Value +
-								" \"" +
+								(action.Length > 1 ? action[1] + " " : "") +
+								"\"" +
 								Configuration.GetInstallDirectory() +
 								"\"";
 							Trace("starting update process");
@@ -170,12 +172,18 @@ namespace Velvavan.Adminka
 
 		public static void Trace(string format, params object[] args)
 		{
-			using (TextWriter w = new StreamWriter(@"c:\adminka.log", true))
+			// A log that can't be written is skipped, so tracing never stops the update.
+			try
 			{
-				w.WriteLine(
-					DateTime.Now.ToLongTimeString() +
-					" Updater: " + format, args);
+				using (TextWriter w = new StreamWriter(@"c:\adminka.log", true))
+				{
+					w.WriteLine(
+						DateTime.Now.ToLongTimeString() +
+						" Updater: " + format, args);
+				}
 			}
+			catch (IOException) {}
+			catch (UnauthorizedAccessException) {}
 		}
 	}
 }

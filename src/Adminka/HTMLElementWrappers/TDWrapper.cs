@@ -42,8 +42,8 @@ namespace Velvavan.Adminka.HTMLElementWrappers {
 					return VerticalAlign.NotSet;
 				}
 			}
-			// Writes the enum name as is, so NotSet is written literally too.
-			set { element.vAlign = value.ToString(); }
+			// Writes the enum name; NotSet clears the alignment.
+			set { element.vAlign = value == VerticalAlign.NotSet ? "" : value.ToString(); }
 		}
 
 		[Description("The height of the object.")]
