@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using InternetExplorer;
@@ -44,29 +45,36 @@ public class HostTests
 	public void BandsAreSitedSizedShownFocusedAndClosed()
 	{
 		Band[] bands = null;
-		IE.Run(null, browser =>
+		string log = Path.GetFullPath(@"c:\adminka.log");   // under Mono, in the working folder
+		File.Delete(log);
+		Directory.CreateDirectory(log);   // a log that can't be written
+		try
 		{
-			bands = browser.Bands.ToArray();
-			Assert.Equal(new[] { typeof(EditToolbar), typeof(AdminkaToolbar) }, bands.Select(b => b.Control.GetType()).OrderBy(t => t.Name).Reverse());
-			foreach (Band band in bands)
+			IE.Run(null, browser =>
 			{
-				Assert.Equal(band.Row.Handle, IE.Field<System.IntPtr>(band.Control, "parentHWND"));
-				Assert.Equal(((ExplorerBandObject)band.Object).MinimumSize.Height, band.Row.Height);
-				Assert.True(band.Control.Visible);
-				Assert.Same(browser.Browser, IE.Field<SHDocVw.WebBrowser>(band.Control, "browser"));
-			}
+				bands = browser.Bands.ToArray();
+				Assert.Equal(new[] { typeof(EditToolbar), typeof(AdminkaToolbar) }, bands.Select(b => b.Control.GetType()).OrderBy(t => t.Name).Reverse());
+				foreach (Band band in bands)
+				{
+					Assert.Equal(band.Row.Handle, IE.Field<System.IntPtr>(band.Control, "parentHWND"));
+					Assert.Equal(((ExplorerBandObject)band.Object).MinimumSize.Height, band.Row.Height);
+					Assert.True(band.Control.Visible);
+					Assert.Same(browser.Browser, IE.Field<SHDocVw.WebBrowser>(band.Control, "browser"));
+				}
 
-			browser.View.Focus();
-			Message f6 = Message.Create(browser.View.Handle, 0x100, (System.IntPtr)Keys.F6, System.IntPtr.Zero);
-			Assert.True(browser.PreFilterMessage(ref f6));
-			Application.DoEvents();
-			Assert.True(bands[0].Control.ContainsFocus);
-			Message tab = Message.Create(bands[0].Control.Handle, 0x100, (System.IntPtr)Keys.Tab, System.IntPtr.Zero);
-			Assert.False(browser.PreFilterMessage(ref tab));   // the band has no further control and hands Tab back
-		});
-		Assert.All(bands, band => Assert.True(band.Control.IsDisposed));
-		Assert.All(bands, band => Assert.Null(((ExplorerBandObject)band.Object).Site));
-		using (RegistryKey state = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Toolbar\WebBrowser"))
-			Assert.IsType<byte[]>(state.GetValue(AdminkaBar));
+				browser.View.Focus();
+				Message f6 = Message.Create(browser.View.Handle, 0x100, (System.IntPtr)Keys.F6, System.IntPtr.Zero);
+				Assert.True(browser.PreFilterMessage(ref f6));
+				Application.DoEvents();
+				Assert.True(bands[0].Control.ContainsFocus);
+				Message tab = Message.Create(bands[0].Control.Handle, 0x100, (System.IntPtr)Keys.Tab, System.IntPtr.Zero);
+				Assert.False(browser.PreFilterMessage(ref tab));   // the band has no further control and hands Tab back
+			});
+			Assert.All(bands, band => Assert.True(band.Control.IsDisposed));
+			Assert.All(bands, band => Assert.Null(((ExplorerBandObject)band.Object).Site));
+			using (RegistryKey state = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Toolbar\WebBrowser"))
+				Assert.IsType<byte[]>(state.GetValue(AdminkaBar));
+		}
+		finally { Directory.Delete(log); }
 	}
 }

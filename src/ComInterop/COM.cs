@@ -12,7 +12,7 @@ namespace Velvavan.ComInterop
 		public Size ptMaxSize;
 		public Size ptIntegral;
 		public Size ptActual;
-		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 255)]
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
 		public string wszTitle;
 		public DBIMF dwModeFlags;
 		public int crBkgnd;
@@ -196,11 +196,11 @@ namespace Velvavan.ComInterop
 		public int cbSize;
 		public int fMask;
 		public IntPtr hwnd;
-		[MarshalAs(UnmanagedType.LPTStr)]
+		[MarshalAs(UnmanagedType.LPStr)]
 		public string lpVerb;
-		[MarshalAs(UnmanagedType.LPTStr)]
+		[MarshalAs(UnmanagedType.LPStr)]
 		public string lpParameters;
-		[MarshalAs(UnmanagedType.LPTStr)]
+		[MarshalAs(UnmanagedType.LPStr)]
 		public string lpDirectory;
 		public int nShow;
 		public int dwHotKey;

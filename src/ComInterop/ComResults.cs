@@ -2,7 +2,7 @@ namespace Velvavan.ComInterop
 {
 	internal enum ComResults
 	{
-		S_OK = 1,
-		S_FALSE = 0
+		S_OK = 0,
+		S_FALSE = 1
 	}
 }

@@ -47,6 +47,7 @@ namespace Velvavan.ExplorerExtensions {
 		private const uint VK_TAB = 0x09;
 		private const uint VK_F6 = 0x75;
 		private const int E_NOTIMPL = unchecked((int)0x80004001);
+		private const int E_FAIL = unchecked((int)0x80004005);
 
 		/// <summary>
 		/// Internal member to store BandObject Id
@@ -249,15 +250,19 @@ namespace Velvavan.ExplorerExtensions {
 			clsidKey.SetValue("HelpText", helpText);
 
 			if((BandStyle & (ExplorerBandStyle.Vertical)) != 0)
-				catKey.CreateSubKey("{00021493-0000-0000-C000-000000000046}");
+				catKey.CreateSubKey("{00021493-0000-0000-C000-000000000046}").Close();
 			if((BandStyle & (ExplorerBandStyle.Horizontal)) != 0)
-				catKey.CreateSubKey("{00021494-0000-0000-C000-000000000046}");
+				catKey.CreateSubKey("{00021494-0000-0000-C000-000000000046}").Close();
 			if((BandStyle & ExplorerBandStyle.ExplorerToolbar) != 0) {
 				RegistryKey toolbarlist = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Toolbar");
 				toolbarlist.SetValue(keyGUID, styleName);
+				toolbarlist.Close();
 				RegistryKey barkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Explorer Bars\" + keyGUID);
 				barkey.SetValue("BarSize", BitConverter.GetBytes(40L));
+				barkey.Close();
 			}
+			catKey.Close();
+			clsidKey.Close();
 		}
 
 		/// <summary>
@@ -273,9 +278,11 @@ namespace Velvavan.ExplorerExtensions {
 			if((BandStyle & ExplorerBandStyle.ExplorerToolbar) != 0) {
 				RegistryKey toolbarlist = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Toolbar");
 				toolbarlist.DeleteValue(keyGUID, false);
+				toolbarlist.Close();
 			}
 			RegistryKey classes = Registry.ClassesRoot.CreateSubKey(@"CLSID");
 			classes.DeleteSubKeyTree(keyGUID);
+			classes.Close();
 		}
 
 		#endregion
@@ -316,8 +323,13 @@ namespace Velvavan.ExplorerExtensions {
 		/// Used to format logging output oof toolbar  band object. 
 		/// </summary>
 		public void Trace(string format, params object[] args) {
-			using(TextWriter writer = new StreamWriter("c:\\adminka.log", true)) {
-				writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + GetType().GUID + ": " + format, args);
+			// A log that can't be written is skipped, so tracing never fails a COM method.
+			try {
+				using(TextWriter writer = new StreamWriter("c:\\adminka.log", true)) {
+					writer.WriteLine(DateTime.Now.ToLongTimeString() + " " + GetType().GUID + ": " + format, args);
+				}
+			} catch(IOException) {
+			} catch(UnauthorizedAccessException) {
 			}
 		}
 
@@ -394,7 +406,7 @@ namespace Velvavan.ExplorerExtensions {
 			Trace("entering CloseDW");
 			DetachControl();
 
-			control.Dispose();
+			control?.Dispose();
 			control = null;
 
 			Trace("quiting CloseDW");
@@ -424,9 +436,9 @@ namespace Velvavan.ExplorerExtensions {
 					(objectSite as IOleWindow).GetWindow(out IntPtr parenthWnd);
 					(control as IIEToolbar).SetParentHandle(parenthWnd);
 
-					Microsoft.WinAPI.GetWindowRect(parenthWnd, out Rectangle rcParent);
+					Microsoft.WinAPI.GetWindowRect(parenthWnd, out Microsoft.WinAPI.RECT rcParent);
 					Trace(" --> parent handle: {0}", parenthWnd);
-					Trace(" --> parent rectangle: {0}", rcParent);
+					Trace(" --> parent rectangle: {0}", Rectangle.FromLTRB(rcParent.left, rcParent.top, rcParent.right, rcParent.bottom));
 
 					Trace(" --> creating control handle");
 					using(new EnableThemingInScope(true)) {
@@ -445,6 +457,7 @@ namespace Velvavan.ExplorerExtensions {
 			} catch(Exception eError) {
 				Trace(" --> exception in GetWindow: {0} ", eError.Message);
 				phwnd = IntPtr.Zero;
+				return E_FAIL;
 			}
 			Trace("quiting GetWindow");
 			return 0;
@@ -490,6 +503,7 @@ namespace Velvavan.ExplorerExtensions {
 				} catch(Exception eError) {
 					Trace(" --> exception in SetSite: {0} \n --> Stack Trace: {1}",
 							eError.Message, eError.StackTrace);
+					return E_FAIL;
 				}
 			}
 			Trace("quiting SetSite");
@@ -502,10 +516,13 @@ namespace Velvavan.ExplorerExtensions {
 		/// </summary>
 		public virtual int GetSite(ref Guid riid, out object ppvSite) {
 			Trace("entering GetSite");
-			IntPtr intPtr;
-			Marshal.QueryInterface(Marshal.GetIUnknownForObject(objectSite), ref riid, out intPtr);
-			ppvSite = Marshal.GetObjectForIUnknown(intPtr);
-			return 0;
+			IntPtr intPtr, unknown = Marshal.GetIUnknownForObject(objectSite);
+			int hr = Marshal.QueryInterface(unknown, ref riid, out intPtr);
+			Marshal.Release(unknown);
+			ppvSite = hr == 0 ? Marshal.GetObjectForIUnknown(intPtr) : null;
+			if(hr == 0)
+				Marshal.Release(intPtr);
+			return hr;
 		}
 
 		#endregion
@@ -603,6 +620,7 @@ namespace Velvavan.ExplorerExtensions {
 			} while(1024 == cb);
 
 			BinaryFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new StateBinder();
 
 			ms.Position = 0;
 			try {
@@ -639,9 +657,8 @@ namespace Velvavan.ExplorerExtensions {
 		public virtual int Save(UCOMIStream pStm, bool fClearDirty) {
 			Trace("entering Save");
 
+			IntPtr ptr = IntPtr.Zero;
 			try {
-				IntPtr ptr;
-
 				ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
 				BinaryFormatter fmt = new BinaryFormatter();
 				MemoryStream ms = new MemoryStream();
@@ -652,13 +669,31 @@ namespace Velvavan.ExplorerExtensions {
 				Trace(" --> bytes write: {0}", ms.Length);
 				pStm.Write(ms.GetBuffer(), (int)ms.Length, (IntPtr)ptr);
 				Trace(" --> bytes written: {0}", Marshal.ReadInt32(ptr));
-				Marshal.FreeCoTaskMem(ptr);
 			} catch(Exception eError) {
-				Trace(" --> exception in IPersistStream.Load: {0} \n --> Stack Trace: {1}",
+				Trace(" --> exception in IPersistStream.Save: {0} \n --> Stack Trace: {1}",
 						eError.Message, eError.StackTrace);
+				return E_FAIL;
+			} finally {
+				Marshal.FreeCoTaskMem(ptr);
 			}
 			Trace("quiting Save");
 			return 0;
+		}
+
+		/// <summary>
+		/// Lets the stream give back only what Save writes into it: the band id and a control of
+		/// this assembly. Any other type fails the load, and the band starts with a new control.
+		/// </summary>
+		private class StateBinder : SerializationBinder {
+			public override Type BindToType(string assemblyName, string typeName) {
+				Assembly own = typeof(StateBinder).Assembly;
+				if(typeName == typeof(uint).FullName)
+					return typeof(uint);
+				Type type = new AssemblyName(assemblyName).Name == own.GetName().Name ? own.GetType(typeName) : null;
+				if(type == null || !typeof(Control).IsAssignableFrom(type))
+					throw new SerializationException("unexpected type in the band state: " + typeName);
+				return type;
+			}
 		}
 
 		public int GetSizeMax(out System.UInt64 pcbSize) {

@@ -27,6 +27,14 @@ namespace Microsoft
 			public string lpszClassName;
 		}
 
+		public struct RECT
+		{
+			public int left;
+			public int top;
+			public int right;
+			public int bottom;
+		}
+
 		public const int CS_PARENTDC = 0x0080;
 		public const int WS_CLIPCHILDREN = 0x02000000;
 		public const int WS_EX_CONTROLPARENT = 0x00010000;
@@ -34,7 +42,7 @@ namespace Microsoft
 		public const int WS_CHILD = 0x40000000;
 
 		public static IntPtr HWND_TOP = IntPtr.Zero;
-		public static IntPtr HWND_BOTTOM = IntPtr.Zero;
+		public static IntPtr HWND_BOTTOM = new IntPtr(1);
 		public static IntPtr HWND_TOPMOST = new IntPtr(-1);
 		public static IntPtr HWND_NOTOPMOST = new IntPtr(-2);
 
@@ -86,7 +94,7 @@ namespace Microsoft
 			HandleRef hSrcDC, int xSrc, int ySrc, int dwRop);
 
 		[DllImport("User32", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
-		public static extern bool GetWindowRect(IntPtr hWnd, out Rectangle rectangle);
+		public static extern bool GetWindowRect(IntPtr hWnd, out RECT rect);
 
 		[DllImport("User32", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
 		public static extern bool ScreenToClient(IntPtr hWnd, ref Point point);
@@ -95,7 +103,7 @@ namespace Microsoft
 		public static extern bool UpdateWindow(IntPtr hWnd);
 
 		[DllImport("User32", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
-		public static extern bool InvalidateRect(IntPtr hWnd, ref Rectangle rect, bool erase);
+		public static extern bool InvalidateRect(IntPtr hWnd, ref RECT rect, bool erase);
 
 		[DllImport("User32", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
 		public static extern int GetWindowLong(IntPtr hWnd, int nIndex);

@@ -6,15 +6,15 @@
 #include <stdint.h>
 #include <string.h>
 
-typedef struct { int32_t x, y, width, height; } Rectangle;
+typedef struct { int32_t left, top, right, bottom; } RECT;
 
 int GdipReleaseDC(void *graphics, void *hdc);
 int GdipGraphicsClear(void *graphics, uint32_t color);
 int GdipGetDC(void *graphics, void **hdc);
 
-int GetWindowRect(void *hwnd, Rectangle *rectangle)
+int GetWindowRect(void *hwnd, RECT *rect)
 {
-	memset(rectangle, 0, sizeof *rectangle);
+	memset(rect, 0, sizeof *rect);
 	return 0;
 }
 
