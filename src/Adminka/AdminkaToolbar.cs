@@ -579,7 +579,7 @@ namespace Velvavan.Adminka
 			{
 				CreateParams cp = base.CreateParams;
 				cp.Parent = parentHWND;
-				cp.Style &= ~unchecked((int)0x02000000);
+				cp.Style &= ~WinAPI.WS_CLIPCHILDREN;
 
 				return cp;
 			}

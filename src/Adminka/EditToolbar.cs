@@ -1457,7 +1457,7 @@ namespace Velvavan.Adminka
                 cp.Parent = parentHWND;
 				// Clearing WS_CLIPCHILDREN (0x2000000) lets the toolbar paint over its child area,
 				// which the borrowed parent background below depends on.
-				cp.Style &= ~0x2000000; // turn off CLIPCHILDREN style
+				cp.Style &= ~Microsoft.WinAPI.WS_CLIPCHILDREN;
                 return cp;
             }
         }
