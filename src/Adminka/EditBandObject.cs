@@ -31,7 +31,7 @@ namespace Velvavan.Adminka
 		{
 			// The toolbar is created inside the theming scope so its controls pick up visual
 			// styles.
-			using (var theming = new ExplorerExtensions.EnableThemingInScope(true))
+			using (new ExplorerExtensions.EnableThemingInScope(true))
 			{
 				return new EditToolbar();
 			}

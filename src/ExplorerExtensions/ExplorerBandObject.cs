@@ -294,9 +294,9 @@ namespace Velvavan.ExplorerExtensions {
 		/// </summary>
 		public void UpdateBandInfo() {
 			if(objectSite is IOleCommandTarget) {
-				object Id = (object)bandId, Out = null;
+				object Id = bandId, Out = null;
 				(objectSite as IOleCommandTarget).Exec(ref ExplorerGUIDs.CGID_DeskBand,
-					0, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref Id, ref Out);
+					(uint)DBID.DBID_BANDINFOCHANGED, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref Id, ref Out);
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace Velvavan.ExplorerExtensions {
 		public void ShowBand(bool fShow) {
 			Trace("entering ShowBand");
 			try {
-				(Site as IBandSite).SetBandState(bandId, BSSF.BSSF_VISIBLE, (BSSF)(fShow ? 1 : 0));
+				(Site as IBandSite).SetBandState(bandId, BSSF.BSSF_VISIBLE, fShow ? BSSF.BSSF_VISIBLE : 0);
 			} catch(Exception eError) {
 				Trace(" --> show toolbar exception: {0}, \n --> \tStack trace: {1}", eError.Message, eError.StackTrace);
 			}
@@ -667,7 +667,7 @@ namespace Velvavan.ExplorerExtensions {
 					fmt.Serialize(ms, control);
 
 				Trace(" --> bytes write: {0}", ms.Length);
-				pStm.Write(ms.GetBuffer(), (int)ms.Length, (IntPtr)ptr);
+				pStm.Write(ms.GetBuffer(), (int)ms.Length, ptr);
 				Trace(" --> bytes written: {0}", Marshal.ReadInt32(ptr));
 			} catch(Exception eError) {
 				Trace(" --> exception in IPersistStream.Save: {0} \n --> Stack Trace: {1}",
