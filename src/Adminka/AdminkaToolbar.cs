@@ -247,9 +247,9 @@ namespace Velvavan.Adminka
 						string url = URL as string;
 						CreatePage(siteConfiguration, url);
 						object flags = 0;
-						object targetFrameName = null;
+						object postData = null;
 						object headers = null;
-						browser.Navigate(url, ref flags, ref Frame, ref targetFrameName, ref headers);
+						browser.Navigate(url, ref flags, ref Frame, ref postData, ref headers);
 					}
 				}
 			}
@@ -324,10 +324,10 @@ namespace Velvavan.Adminka
 									Trace(" --> redirecting to {0}", path);
 									delayedEdit = path;
 									object flags = 0;
-									object Frame = null;
-									object headers = null;
+									object targetFrameName = null;
 									object postData = null;
-									browser.Navigate(path, ref flags, ref Frame, ref headers, ref postData);
+									object headers = null;
+									browser.Navigate(path, ref flags, ref targetFrameName, ref postData, ref headers);
 									found = true;
 									break;
 								}
