@@ -351,7 +351,7 @@ namespace Velvavan.Adminka
 			this.showButtonCaptions.ShowShortcut = ((bool)(resources.GetObject("showButtonCaptions.ShowShortcut")));
 			this.showButtonCaptions.Text = resources.GetString("showButtonCaptions.Text");
 			this.showButtonCaptions.Visible = ((bool)(resources.GetObject("showButtonCaptions.Visible")));
-			this.showButtonCaptions.Click += new System.EventHandler(this.menuItem2_Click);
+			this.showButtonCaptions.Click += new System.EventHandler(this.showButtonCaptions_Click);
 			// 
 			// menuItem3
 			// 
@@ -1327,7 +1327,7 @@ namespace Velvavan.Adminka
 
         }
 
-        private void menuItem2_Click(object sender, EventArgs e)
+        private void showButtonCaptions_Click(object sender, EventArgs e)
         {
             showButtonCaptions.Checked = !showButtonCaptions.Checked ;
             showButtonText = showButtonCaptions.Checked;

@@ -16,7 +16,7 @@ namespace Velvavan.Adminka
 		private System.Windows.Forms.Label hostingServer;
 		private System.Windows.Forms.TextBox password;
 		private System.Windows.Forms.Label label3;
-		private System.Windows.Forms.Button canelButton;
+		private System.Windows.Forms.Button cancelButton;
 		private System.Windows.Forms.Button okButton;
 		private System.ComponentModel.Container components = null;
 
@@ -55,7 +55,7 @@ namespace Velvavan.Adminka
 			this.hostingServer = new System.Windows.Forms.Label();
 			this.password = new System.Windows.Forms.TextBox();
 			this.label3 = new System.Windows.Forms.Label();
-			this.canelButton = new System.Windows.Forms.Button();
+			this.cancelButton = new System.Windows.Forms.Button();
 			this.okButton = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
@@ -100,15 +100,15 @@ namespace Velvavan.Adminka
 			this.label3.TabIndex = 3;
 			this.label3.Text = "password";
 			// 
-			// canelButton
+			// cancelButton
 			// 
-			this.canelButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.canelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.canelButton.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.canelButton.Location = new System.Drawing.Point(192, 40);
-			this.canelButton.Name = "canelButton";
-			this.canelButton.TabIndex = 8;
-			this.canelButton.Text = "Cancel";
+			this.cancelButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.cancelButton.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+			this.cancelButton.Location = new System.Drawing.Point(192, 40);
+			this.cancelButton.Name = "cancelButton";
+			this.cancelButton.TabIndex = 8;
+			this.cancelButton.Text = "Cancel";
 			// 
 			// okButton
 			// 
@@ -124,9 +124,9 @@ namespace Velvavan.Adminka
 			// 
 			this.AcceptButton = this.okButton;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			this.CancelButton = this.canelButton;
+			this.CancelButton = this.cancelButton;
 			this.ClientSize = new System.Drawing.Size(280, 134);
-			this.Controls.Add(this.canelButton);
+			this.Controls.Add(this.cancelButton);
 			this.Controls.Add(this.okButton);
 			this.Controls.Add(this.password);
 			this.Controls.Add(this.userName);
